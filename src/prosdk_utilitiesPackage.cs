@@ -2,6 +2,7 @@ using Esri.prosdk_utilities.DAMLIDs;
 using Esri.prosdk_utilities.FixReference;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using System;
 using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
