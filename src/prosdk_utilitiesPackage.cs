@@ -150,7 +150,9 @@ namespace Esri.prosdk_utilities {
 
             // The confirmation comes before Init, so an unsupported project is only reported after
             // the user answers Yes.
-            DialogResult dr = MessageBox.Show(Esri.prosdk_utilities.Resources.FixArcGISProRefConfirm,
+            var installDirAndVersion = Esri.prosdk_utilities.Helpers.MSIHelper.GetInstallDirAndVersion();
+            string confirm = Esri.prosdk_utilities.Resources.FixArcGISProRefConfirm.Replace("VERSION", installDirAndVersion.Item2).Replace("FILEPATH", installDirAndVersion.Item1);
+            DialogResult dr = MessageBox.Show(confirm,
                 Esri.prosdk_utilities.Resources.FixArcGISProRefTitle, MessageBoxButtons.YesNo);
             if (dr == DialogResult.Yes) {
                 try {

@@ -197,7 +197,16 @@ namespace Esri.prosdk_utilities.FixReference
                 return false;
 
             bool writeAllow = false; bool writeDeny = false;
-            var accessControlList = File.GetAccessControl(fileName);
+            FileSecurity accessControlList;
+            try
+            {
+                accessControlList = File.GetAccessControl(fileName);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Without access control lists on this platform, the read-only check above decides.
+                return true;
+            }
             // This includes both explicit and inherited rules, with identities given as SIDs so
             // they can be compared with the current user's SID and group SIDs.
             var accessRules = accessControlList.GetAccessRules(true, true, typeof(SecurityIdentifier));
