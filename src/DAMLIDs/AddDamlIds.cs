@@ -151,6 +151,7 @@ namespace Esri.prosdk_utilities.DAMLIDs
       WriteFooter();
 
       File.WriteAllText(filePath, _content.ToString()); //overrides the previous
+      new WriteToSchema(_hlpr).Exec(listOfIds);
     }
 
     private string GetRootFolderPath() =>
