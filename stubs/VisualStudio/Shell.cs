@@ -122,7 +122,6 @@ namespace Microsoft.VisualStudio.Shell {
     }
 
     public enum PackageAutoLoadFlags {
-        None,
         BackgroundLoad
     }
 }
