@@ -16,7 +16,7 @@ namespace Devenv {
         private Project[] _selected = new Project[0];
 
         public DiskDte(string solutionFolder) {
-            _solution = new DiskSolution(solutionFolder);
+            _solution = new DiskSolution(Path.GetFullPath(solutionFolder));
         }
 
         /// <summary>
