@@ -322,15 +322,15 @@ namespace Esri.prosdk_utilities.FixReference
                                 badPath = string.Empty;
                             }
                         }
+                        if (!string.IsNullOrEmpty(badPath))
+                        {
+                            // During JSON serialization, the path gets converted to have a double back-back slash.
+                            // That is why we need also check for double back-back slashes, and make sure we fix them as well.
+                            badPath = badPath.Replace($@"{Path.DirectorySeparatorChar}", $@"\{Path.DirectorySeparatorChar}");
+                            json = json.Replace(badPath, expectedPath);
+                            File.WriteAllText(launchSettingsFile, json);
+                        }
                     }
-                }
-                if (!string.IsNullOrEmpty(badPath))
-                {
-                    // During JSON serialization, the path gets converted to have a double back-back slash.
-                    // That is why we need also check for double back-back slashes, and make sure we fix them as well.
-                    badPath = badPath.Replace($@"{Path.DirectorySeparatorChar}", $@"\{Path.DirectorySeparatorChar}");
-                    json = json.Replace(badPath, expectedPath);
-                    File.WriteAllText(launchSettingsFile, json);
                 }
             }
         }
