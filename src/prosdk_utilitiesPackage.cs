@@ -22,9 +22,9 @@ namespace Esri.prosdk_utilities {
         /// These IDs must equal the command IDs declared under the command set GUID. Both the query
         /// handler and the fix callback switch on them.
         /// </summary>
-        private const int FixProReferences = 4096;
-        private const int cmdidAddDAMLIDs = 4097;
-        private const int FixSolutionRef = 4098;
+        private const int FixProReferences = PkgCmdIDList.fixReferenceCommandID;
+        private const int cmdidAddDAMLIDs = PkgCmdIDList.addIDsCommandID;
+        private const int FixSolutionRef = PkgCmdIDList.fixReferenceCommandSolutionID;
 
         OleMenuCommandService _mcs = null;
 
