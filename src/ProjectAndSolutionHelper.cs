@@ -106,7 +106,7 @@ namespace Esri.prosdk_utilities {
 
                 var hintPath = "";
                 foreach (XElement itm in elements) {
-                    hintPath = itm.Value.ToString();
+                    hintPath = itm.Value;
                     foreach (var matchString in matchStrings) {
                         // Case-insensitive substring match, so a hint path ending in
                         // "arcgis.desktop.framework.dll" matches "ArcGIS.Desktop".
@@ -129,8 +129,7 @@ namespace Esri.prosdk_utilities {
                     activeProject = ActiveSolutionProjects.GetValue(0) as EnvDTE.Project;
                 } else {
                     foreach (EnvDTE.Project prj in dte.Solution.Projects) {
-                        var isProsdk = prj.IsProSDK();
-                        if (isProsdk) {
+                        if (prj.IsProSDK()) {
                             return prj;
                         }
                     }

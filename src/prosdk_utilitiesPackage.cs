@@ -93,12 +93,11 @@ namespace Esri.prosdk_utilities {
                 psh.Init();
                 bool showItem = false;
 
-                var menuCommand = sender as MenuCommand;
-                switch (menuCommand.CommandID.ID) {
+                switch (menuItem.CommandID.ID) {
                     case cmdidAddDAMLIDs:
                         // Shown whenever a config.daml exists anywhere in the active project,
                         // whether or not it references the product.
-                        showItem = psh.ActiveProject.FindConfigDotDamlFile() != null ? true : false;
+                        showItem = psh.ActiveProject.FindConfigDotDamlFile() != null;
                         break;
                     case FixProReferences:
                         showItem = psh.ActiveProject.IsProSDK();
@@ -159,7 +158,7 @@ namespace Esri.prosdk_utilities {
                     psh.Init();
                     // Only the solution-level command widens the fix to every project; the project
                     // command passes false.
-                    bool ifInSolution = cmdId == FixSolutionRef ? true : false;
+                    bool ifInSolution = cmdId == FixSolutionRef;
                     FixArcGISProReferences.FixArcGISProRef(psh, ifInSolution);
                 } catch (Exception eX) {
                     psh.ShowErrorMessage($"Exception occurred in Fix ArcGIS Pro References: {eX.Message}", "Fix ArcGIS Pro References");

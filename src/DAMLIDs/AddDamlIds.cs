@@ -104,9 +104,8 @@ namespace Esri.prosdk_utilities.DAMLIDs
             // first time
             localName = el.Name.LocalName;
             className = NestedClassName(el.Name.LocalName);
-            string figName = $"{className}";
             if (_hlpr.Language == "C#")
-              WriteString($"\t\tpublic static partial class {figName} " + "{");
+              WriteString($"\t\tpublic static partial class {className} " + "{");
             else
             {
               if (className.ToLower().CompareTo("module") == 0)
@@ -123,9 +122,8 @@ namespace Esri.prosdk_utilities.DAMLIDs
               WriteString("\t\tEnd Class");
             localName = el.Name.LocalName;
             className = NestedClassName(el.Name.LocalName);
-            string figName = $"{className}";
             if (_hlpr.Language == "C#")
-              WriteString($"\t\tpublic static partial class {figName} " + "{");
+              WriteString($"\t\tpublic static partial class {className} " + "{");
             else
             {
               if (className.ToLower().CompareTo("module") == 0)

@@ -345,7 +345,6 @@ namespace Esri.prosdk_utilities.FixReference
         /// <returns></returns>
         private static bool FindBadProBinPath(XDocument xmlDoc, XNamespace NS, Dictionary<string, string> proAssemblies)
         {
-            bool retVal = false;
             var hintPaths = Helper.GetElements(xmlDoc, NS, "HintPath");
             if (hintPaths.Count() == 0)
                 return false;
@@ -353,7 +352,7 @@ namespace Esri.prosdk_utilities.FixReference
                 return false;
             foreach (var element in hintPaths)
             {
-                var val = element.Value.ToString();
+                var val = element.Value;
                 // Only the file name identifies a product assembly. References whose names are not
                 // in the dictionary are ignored here.
                 var bin_file = Path.GetFileName(val).ToLower();
@@ -367,7 +366,7 @@ namespace Esri.prosdk_utilities.FixReference
                     }
                 }
             }
-            return retVal;
+            return false;
         }
 
         /// <summary>
@@ -389,13 +388,13 @@ namespace Esri.prosdk_utilities.FixReference
             {
                 var val = "";
                 if (string.IsNullOrEmpty(attrib))
-                    val = e.Value.ToString();
+                    val = e.Value;
                 else
                 {
                     var attrValue = e.Attribute(attrib);
                     if (attrValue == null)
                         continue;
-                    val = attrValue.Value.ToString();
+                    val = attrValue.Value;
                 }
                 var bin_file = Path.GetFileName(val).ToLower();
                 // This branch handles names that are not an exact key but contain one.
