@@ -160,8 +160,8 @@ namespace Esri.prosdk_utilities {
                     // command passes false.
                     bool ifInSolution = cmdId == FixSolutionRef;
                     FixArcGISProReferences.FixArcGISProRef(psh, ifInSolution);
-                } catch (Exception eX) {
-                    psh.ShowErrorMessage($"Exception occurred in Fix ArcGIS Pro References: {eX.Message}", "Fix ArcGIS Pro References");
+                } catch (Exception ex) {
+                    psh.ShowErrorMessage($"Exception occurred in Fix ArcGIS Pro References: {ex.Message}", "Fix ArcGIS Pro References");
                 }
             } else {
                 return;

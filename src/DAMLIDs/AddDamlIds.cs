@@ -51,7 +51,7 @@ namespace Esri.prosdk_utilities.DAMLIDs
         filePath = damlIdFile.GetFullPath();
       }
 
-      string NETToolsPath = GetRootFolderPath();
+      string rootFolderPath = GetRootFolderPath();
 
       // set some strings for the different languages
       string levelCommentChars = _hlpr.Language == "C#" ? "///" : "'''";
@@ -60,7 +60,7 @@ namespace Esri.prosdk_utilities.DAMLIDs
       WriteHeader();
 
       // look for daml files
-      DirectoryInfo di = new DirectoryInfo(NETToolsPath);
+      DirectoryInfo di = new DirectoryInfo(rootFolderPath);
       List<string> files = di.GetFiles(DAML_FILE_FILTER, SearchOption.AllDirectories).Select(fi => fi.FullName).ToList();
       // add the project's config.daml file too
       var cfgDaml = _hlpr.ActiveProject.FindConfigDotDamlFile(true);

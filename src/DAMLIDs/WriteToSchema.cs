@@ -37,14 +37,14 @@ namespace Esri.prosdk_utilities.DAMLIDs
       XNamespace nsXS = XNamespace.Get("http://www.w3.org/2001/XMLSchema");
       // Requires every simpleType to have a name and an ST_ID type with a restriction; otherwise
       // this throws NullReferenceException.
-      XElement root = doc.Element(nsXS + "schema").Elements(nsXS + "simpleType").FirstOrDefault(elem => elem.Attribute("name").Value == "ST_ID").Element(nsXS + "restriction");
+      XElement restriction = doc.Element(nsXS + "schema").Elements(nsXS + "simpleType").FirstOrDefault(elem => elem.Attribute("name").Value == "ST_ID").Element(nsXS + "restriction");
 
       foreach (string id in masterListOfIds)
       {
-        root.Add(new XElement(nsXS + "enumeration", new XAttribute("value", id)));
+        restriction.Add(new XElement(nsXS + "enumeration", new XAttribute("value", id)));
       }
       // The literal "true" is also accepted as an ID value.
-      root.Add(new XElement(nsXS + "enumeration", new XAttribute("value", "true")));
+      restriction.Add(new XElement(nsXS + "enumeration", new XAttribute("value", "true")));
      
 
       string cfgDotDaml = _hlpr.ActiveProject.FindConfigDotDamlFile(true).GetFullPath();
@@ -57,16 +57,16 @@ namespace Esri.prosdk_utilities.DAMLIDs
       // beginning of doc
       XDocument config = XDocument.Load(cfgDotDaml);
       XNamespace NS = config.Root.GetDefaultNamespace();
-      XElement root1 = Helper.GetRootElement(config, NS);
-      if (root1 == null)
+      XElement root = Helper.GetRootElement(config, NS);
+      if (root == null)
         throw new NullReferenceException("No root element in the config.daml");
-      XNamespace XISNS = XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance");
+      XNamespace nsXSI = XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance");
 
-      XAttribute schemaLocationAttribute = root1.Attribute(XISNS + Defaults.SchemaLocAttribute);
+      XAttribute schemaLocationAttribute = root.Attribute(nsXSI + Defaults.SchemaLocAttribute);
       // important!  Need to URI encode if there are special characters (i.e.: space)
       string uri = Helper.EncodeURL(updatedSchemaFilePath);
       string updatedSchema = Defaults.schemaExtra + uri;
-      root1.Attribute(XISNS + Defaults.SchemaLocAttribute).SetValue(updatedSchema);
+      root.Attribute(nsXSI + Defaults.SchemaLocAttribute).SetValue(updatedSchema);
       config.Save(cfgDotDaml);
     }
   }

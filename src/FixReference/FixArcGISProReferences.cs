@@ -284,18 +284,18 @@ namespace Esri.prosdk_utilities.FixReference
             // JavaScriptSerializer turns JSON objects into dictionaries, so each item exposes Key
             // and Value. It is used only to find executablePath. The file itself is changed by
             // text replacement, so all other content and formatting stay as they are.
-            dynamic array = ser.Deserialize<dynamic>(json);
-            foreach (dynamic item in array)
+            dynamic settings = ser.Deserialize<dynamic>(json);
+            foreach (dynamic item in settings)
             {
                 if (item.Key == @"profiles")
                 {
-                    foreach (dynamic itemValue in item.Value)
+                    foreach (dynamic profile in item.Value)
                     {
-                        foreach (dynamic itemValueValue in itemValue.Value)
+                        foreach (dynamic setting in profile.Value)
                         {
-                            if (itemValueValue.Key == @"executablePath")
+                            if (setting.Key == @"executablePath")
                             {
-                                var exePath = (string)itemValueValue.Value;
+                                var exePath = (string)setting.Value;
                                 // The right exe is looked for first. A path naming it only gets a
                                 // new root, while a path naming the other edition's exe is
                                 // replaced entirely, including the exe name.
@@ -414,8 +414,8 @@ namespace Esri.prosdk_utilities.FixReference
                                 // The span from the drive letter through the end of the matched
                                 // key is swapped for the installed path, and any text after the
                                 // key is kept.
-                                var newPrefix = val.Substring(firstIndex - 1, lastIndexFile - (firstIndex - 1));
-                                var replacedPath = val.Replace(newPrefix, dicProAssemblies[key]);
+                                var oldPrefix = val.Substring(firstIndex - 1, lastIndexFile - (firstIndex - 1));
+                                var replacedPath = val.Replace(oldPrefix, dicProAssemblies[key]);
 
                                 if (string.IsNullOrEmpty(attrib))
                                     e.SetValue(replacedPath);
